@@ -9,7 +9,7 @@ namespace UnsubscribeInfoLib
     public class Unsubscribe
     {
         // 資料庫連線參數
-        const string strCon = "DRIVER=SQL SERVER;" +
+        static readonly string strCon = Environment.GetEnvironmentVariable("UNSUBSCRIBE_DB") ?? "DRIVER=SQL SERVER;" +
                                 "Server=203.0.113.2;" +
                                 "UID=sa;" +
                                 "PWD=<DB_PASSWORD>;" +
