@@ -21,7 +21,7 @@ namespace UnsubscribeInfoLib
             // Returns false for any input that is too short, not numeric, or fails the digit-sum
             // check; nothing is thrown to the caller.
             bool IsGood = false;
-            int count = strId.Length; // unsubscribe_id長度
+            int count = (strId ?? "").Length; // unsubscribe_id長度
             // At least seven characters are needed: six digits to sum plus at least one digit for
             // the check value.
             if (count > 6)
