@@ -188,8 +188,7 @@ namespace UnsubscribeInfoLib
             strSQL.Append("WHERE service_name='");
             strSQL.Append(EscapeSql(method));
             strSQL.Append("'");
-            string strSql = strSQL.ToString();
-            return strSql;
+            return strSQL.ToString();
         }
 
         private string GetAllSql(string method)
@@ -199,8 +198,7 @@ namespace UnsubscribeInfoLib
             strSQL.Append("WHERE service_name='");
             strSQL.Append(EscapeSql(method));
             strSQL.Append("'");
-            string strSql = strSQL.ToString();
-            return strSql;
+            return strSQL.ToString();
         }
 
         private string GetInfoSql(string method, string start, string end)
@@ -225,8 +223,7 @@ namespace UnsubscribeInfoLib
             // BETWEEN includes both ends. If start is greater than end, no rows come back. Only
             // parsed integers reach this line.
             strSQL.Append(" WHERE ROW BETWEEN " + iStart + " AND " + iEnd);
-            string strSql = strSQL.ToString();
-            return strSql;
+            return strSQL.ToString();
         }
     }
 }
