@@ -30,22 +30,22 @@ namespace UnsubscribeInfoLib
                 {
                     // This only tests that the whole string parses as an Int32. Input longer than
                     // about ten digits overflows, lands in the catch and returns false.
-                    int isbn = Convert.ToInt32(strId);
-                    int isbn_sum = 0;
+                    int id = Convert.ToInt32(strId);
+                    int digitSum = 0;
                     // Example: "12345621" gives 1+2+3+4+5+6 = 21, which matches the suffix "21",
                     // so it is accepted.
                     for (int i = 0; i < 6; i++)
                     {
                         string strTmp = strId.Substring(i, 1);
                         int iTmp = Convert.ToInt32(strTmp);
-                        isbn_sum += iTmp;
+                        digitSum += iTmp;
                     }
 
                     // Every character after the sixth must parse as the sum; "1234562" fails
                     // because the suffix 2 is not 21.
                     string strTmp2 = strId.Substring(6);
                     int iTmp2 = Convert.ToInt32(strTmp2);
-                    if (isbn_sum == iTmp2)
+                    if (digitSum == iTmp2)
                         IsGood = true;
 
                 }
